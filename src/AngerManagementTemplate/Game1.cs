@@ -544,7 +544,7 @@ namespace AngerManagementTemplate
         {
             PreDrawExplosions();
             
-            spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.SaveState);
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend);
             
 
             DrawField();
@@ -1039,7 +1039,7 @@ namespace AngerManagementTemplate
             PresentationParameters pp = GraphicsDevice.PresentationParameters;
             // The render target is sized to the back buffer (1280x800, as requested in the
             // constructor), so the baked background covers the full screen at scale 1.
-            BackgroundRender = new RenderTarget2D(GraphicsDevice,pp.BackBufferWidth, pp.BackBufferHeight, 1, GraphicsDevice.DisplayMode.Format, GraphicsDevice.DepthStencilBuffer.MultiSampleType, GraphicsDevice.PresentationParameters.MultiSampleQuality);
+            BackgroundRender = new RenderTarget2D(GraphicsDevice, pp.BackBufferWidth, pp.BackBufferHeight, false, pp.BackBufferFormat, pp.DepthStencilFormat, pp.MultiSampleCount, RenderTargetUsage.DiscardContents);
         }
         void LoadPartExplosions()
         {
@@ -1133,12 +1133,12 @@ namespace AngerManagementTemplate
         /// </summary>
         private void DrawExplosionToRenderTarget()
         {
-            GraphicsDevice.SetRenderTarget(0,BackgroundRender);
+            GraphicsDevice.SetRenderTarget(BackgroundRender);
             // The clear colour is hidden, because the full-screen background is drawn over it
             // straight away.
             GraphicsDevice.Clear(ClearOptions.DepthBuffer | ClearOptions.Target, Color.White, 1, 0);
 
-            spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.SaveState);
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend);
 
             spriteBatch.Draw(BackgroundTexture, Vector2.Zero, Color.White);
             
@@ -1155,10 +1155,10 @@ namespace AngerManagementTemplate
 
             // The back buffer has to be restored before GetTexture, and before any later drawing
             // to the screen.
-            GraphicsDevice.SetRenderTarget(0, null);
+            GraphicsDevice.SetRenderTarget(null);
             // From here on the background is the render target's texture, not Border. ChangeLevel
             // puts Border back, which wipes the splatter at each new level.
-            BackgroundTexture = BackgroundRender.GetTexture();
+            BackgroundTexture = BackgroundRender;
         }
         
         //AngerMeter
@@ -1265,7 +1265,7 @@ namespace AngerManagementTemplate
 
         private void DrawAngerMeter()
         {
-            spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.SaveState);
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend);
             spriteBatch.Draw(AngerMeterBackground, Vector2.Zero, Color.White);
             if (Guide.IsTrialMode&&currentVib>.4f)
             {
@@ -1322,7 +1322,7 @@ namespace AngerManagementTemplate
         }
         private void DrawIntro()
         {
-            spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.SaveState);
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend);
 
             spriteBatch.Draw(IntroScreen, Vector2.Zero, Color.White);
             if (EverythingLoaded)
@@ -1470,7 +1470,7 @@ namespace AngerManagementTemplate
 
         private void DrawMenu()
         {
-            spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.SaveState);
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend);
             spriteBatch.Draw(MenuBackground, Vector2.Zero, Color.White);
 
             float Mult;
@@ -1641,7 +1641,7 @@ namespace AngerManagementTemplate
         private void DrawCredits()
         {
             // Additive blending brightens the credits screen over the cleared background colour.
-            spriteBatch.Begin(SpriteBlendMode.Additive, SpriteSortMode.Deferred, SaveStateMode.SaveState);
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.Additive);
             spriteBatch.Draw(CreditsScreen, Vector2.Zero, Color.White);
             spriteBatch.End();
         }
@@ -1728,7 +1728,7 @@ namespace AngerManagementTemplate
 
         private void DrawTransition()
         {
-            spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.SaveState);
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend);
             spriteBatch.Draw(TransitionTexture, new Vector2(TransitionX, 0), Color.White);
 
             spriteBatch.End();
