@@ -399,6 +399,7 @@ namespace AngerManagementTemplate
 
         protected override void Update(GameTime gameTime)
         {
+            UpdateColor();
             // The previous state has to be saved before reading the new one. Every CheckInput edge
             // test compares these two, so each must be read exactly once per update.
             LKS = KS;
@@ -1039,7 +1040,7 @@ namespace AngerManagementTemplate
             PresentationParameters pp = GraphicsDevice.PresentationParameters;
             // The render target is sized to the back buffer (1280x800, as requested in the
             // constructor), so the baked background covers the full screen at scale 1.
-            BackgroundRender = new RenderTarget2D(GraphicsDevice, pp.BackBufferWidth, pp.BackBufferHeight, false, pp.BackBufferFormat, pp.DepthStencilFormat, pp.MultiSampleCount, RenderTargetUsage.DiscardContents);
+            BackgroundRender = new RenderTarget2D(GraphicsDevice, pp.BackBufferWidth, pp.BackBufferHeight, false, pp.BackBufferFormat, pp.DepthStencilFormat, pp.MultiSampleCount, RenderTargetUsage.PreserveContents);
         }
         void LoadPartExplosions()
         {
@@ -1134,13 +1135,16 @@ namespace AngerManagementTemplate
         private void DrawExplosionToRenderTarget()
         {
             GraphicsDevice.SetRenderTarget(BackgroundRender);
-            // The clear colour is hidden, because the full-screen background is drawn over it
-            // straight away.
-            GraphicsDevice.Clear(ClearOptions.DepthBuffer | ClearOptions.Target, Color.White, 1, 0);
+            // While the background is already this target, it keeps its contents and the new
+            // splatter is drawn over them. Otherwise the clear colour is hidden, because the
+            // full-screen background is drawn over it straight away.
+            if (BackgroundTexture != BackgroundRender)
+                GraphicsDevice.Clear(ClearOptions.DepthBuffer | ClearOptions.Target, Color.White, 1, 0);
 
             spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend);
 
-            spriteBatch.Draw(BackgroundTexture, Vector2.Zero, Color.White);
+            if (BackgroundTexture != BackgroundRender)
+                spriteBatch.Draw(BackgroundTexture, Vector2.Zero, Color.White);
             
             for (int i = 0; i < PartExplosions.Count; i++)
             {
@@ -1153,10 +1157,9 @@ namespace AngerManagementTemplate
             
             spriteBatch.End();
 
-            // The back buffer has to be restored before GetTexture, and before any later drawing
-            // to the screen.
+            // The back buffer has to be restored before any later drawing to the screen.
             GraphicsDevice.SetRenderTarget(null);
-            // From here on the background is the render target's texture, not Border. ChangeLevel
+            // From here on the background is the render target, not Border. ChangeLevel
             // puts Border back, which wipes the splatter at each new level.
             BackgroundTexture = BackgroundRender;
         }
@@ -1656,6 +1659,7 @@ namespace AngerManagementTemplate
         {
             TransitionActive = true;
             TransitionNextState = NextState;
+            GetSuperBoiseFact();
             // Every activation restarts the slide from the left, even if a slide is already
             // running. The state switch then happens when the restarted slide reaches -260.
             TransitionX = -1700;
@@ -1730,6 +1734,8 @@ namespace AngerManagementTemplate
         {
             spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend);
             spriteBatch.Draw(TransitionTexture, new Vector2(TransitionX, 0), Color.White);
+            // The current fact rides on the transition texture, so it slides with it.
+            spriteBatch.DrawString(spriteFont, BoiseFacts[factIndex], new Vector2(TransitionX + 300, 380), Color.White);
 
             spriteBatch.End();
         }
@@ -1930,7 +1936,7 @@ namespace AngerManagementTemplate
                     Velocity *= 2;
                 }
                 #region Movement
-                if (KS.IsKeyDown(Keys.Left))
+                if (KS.IsKeyDown(Keys.Right))
                 {
                     if (!Reversed)
                     {
@@ -1941,7 +1947,7 @@ namespace AngerManagementTemplate
                         XVelocity -= Velocity;
                     }
                 }
-                if (KS.IsKeyDown(Keys.Right))
+                if (KS.IsKeyDown(Keys.Left))
                 {
                     if (!Reversed)
                     {
@@ -1973,7 +1979,7 @@ namespace AngerManagementTemplate
                     Velocity *= 2;
                 }
                 #region Movement
-                if (GS.IsButtonDown(Buttons.LeftThumbstickLeft))
+                if (GS.IsButtonDown(Buttons.LeftThumbstickRight))
                 {
                     if (!Reversed)
                     {
@@ -1984,7 +1990,7 @@ namespace AngerManagementTemplate
                         XVelocity -= Velocity;
                     }
                 }
-                if (GS.IsButtonDown(Buttons.LeftThumbstickRight))
+                if (GS.IsButtonDown(Buttons.LeftThumbstickLeft))
                 {
                     if (!Reversed)
                     {
