@@ -22,6 +22,7 @@ namespace AngerManagementTemplate.Tests
         public readonly Game1 Game1;
         Stack<IEnumerator<object>> script = new Stack<IEnumerator<object>>();
         Func<bool> waiting;
+        Action drawCheck;
         int updates;
         int draws;
         int limit;
@@ -69,7 +70,36 @@ namespace AngerManagementTemplate.Tests
             return run.ScriptEnded ? 0 : 1;
         }
 
-        public override void Draw(GameTime gameTime) { draws++; }
+        public override void Draw(GameTime gameTime)
+        {
+            draws++;
+            try
+            {
+                if (drawCheck != null)
+                    drawCheck();
+            }
+            catch (Exception e)
+            {
+                failure = e;
+                Game.Exit();
+            }
+            drawCheck = null;
+        }
+
+        /// <summary>A condition that holds once check has run in a Draw, after the game drew.</summary>
+        public Func<bool> OnDraw(Action check)
+        {
+            drawCheck = check;
+            return () => drawCheck == null;
+        }
+
+        /// <summary>The colours drawn in a part of the back buffer (during OnDraw).</summary>
+        public Color[] Drawn(Rectangle area)
+        {
+            Color[] pixels = new Color[area.Width * area.Height];
+            GraphicsDevice.GetBackBufferData(area, pixels, 0, pixels.Length);
+            return pixels;
+        }
 
         public override void Update(GameTime gameTime)
         {
@@ -82,12 +112,15 @@ namespace AngerManagementTemplate.Tests
                 while (waiting == null || waiting())
                 {
                     waiting = null;
-                    if (script.Count == 0)
+                    // Ending the game while the worker thread still loads would fail the load.
+                    if (script.Count == 0 && Get<bool>("EverythingLoaded"))
                     {
                         ScriptEnded = true;
                         Game.Exit();
                         return;
                     }
+                    if (script.Count == 0)
+                        return;
                     if (!script.Peek().MoveNext())
                         script.Pop();
                     else if (script.Peek().Current is IEnumerable<object> steps)
@@ -125,20 +158,55 @@ namespace AngerManagementTemplate.Tests
             yield return Frames(3);
         }
 
-        public T Get<T>(string field) { return (T)Field(field).GetValue(Game1); }
+        /// <summary>Reads a field of the game, or of its objects: "paddle.PositionRectangle".</summary>
+        public T Get<T>(string path) { return (T)Resolve(path, out object owner).GetValue(owner); }
 
-        public void Set(string field, object value) { Field(field).SetValue(Game1, value); }
+        public void Set(string path, object value) { Resolve(path, out object owner).SetValue(owner, value); }
 
-        public string State { get { return Field("CurrentGameState").GetValue(Game1).ToString(); } }
+        /// <summary>Calls a method of the game; enum arguments of the game are given by name.</summary>
+        public object Call(string method, params object[] arguments)
+        {
+            foreach (MethodInfo candidate in typeof(Game1).GetMethods(Any))
+            {
+                ParameterInfo[] parameters = candidate.GetParameters();
+                if (candidate.Name != method || parameters.Length != arguments.Length)
+                    continue;
+                for (int i = 0; i < arguments.Length; i++)
+                    if (parameters[i].ParameterType.IsEnum && arguments[i] is string name)
+                        arguments[i] = Enum.Parse(parameters[i].ParameterType, name);
+                return candidate.Invoke(Game1, arguments);
+            }
+            throw new MissingMethodException(method);
+        }
+
+        public string State { get { return Get<object>("CurrentGameState").ToString(); } }
+
+        /// <summary>Slides to the game once loaded, and leaves the how-to-play screen with A.</summary>
+        public IEnumerable<object> ToGame()
+        {
+            yield return () => Get<bool>("EverythingLoaded");
+            Call("ActivateTransition", "Game");
+            yield return Until("Game");
+            yield return Frames(2);
+            Assert.Equal("HowToPlay", Get<object>("currentPauseState").ToString());
+            yield return Press("A");
+            Assert.False(Get<bool>("Paused"));
+        }
 
         public IEnumerable<object> Until(string state)
         {
             yield return () => State == state && !Get<bool>("TransitionActive");
         }
 
-        static FieldInfo Field(string name)
+        const BindingFlags Any = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
+
+        FieldInfo Resolve(string path, out object owner)
         {
-            return typeof(Game1).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+            owner = Game1;
+            string[] names = path.Split('.');
+            for (int i = 0; i < names.Length - 1; i++)
+                owner = owner.GetType().GetField(names[i], Any).GetValue(owner);
+            return owner.GetType().GetField(names[names.Length - 1], Any);
         }
     }
 }
