@@ -159,14 +159,28 @@ namespace AngerManagementTemplate.Tests
         }
 
         /// <summary>Reads a field of the game, or of its objects: "paddle.PositionRectangle".</summary>
-        public T Get<T>(string path) { return (T)Resolve(path, out object owner).GetValue(owner); }
+        public T Get<T>(string path) { return Read<T>(Game1, path); }
 
-        public void Set(string path, object value) { Resolve(path, out object owner).SetValue(owner, value); }
+        public void Set(string path, object value) { Write(Game1, path, value); }
 
-        /// <summary>Calls a method of the game; enum arguments of the game are given by name.</summary>
-        public object Call(string method, params object[] arguments)
+        public static T Read<T>(object owner, string path) { return (T)Resolve(path, ref owner).GetValue(owner); }
+
+        public static void Write(object owner, string path, object value) { Resolve(path, ref owner).SetValue(owner, value); }
+
+        /// <summary>
+        /// Calls a method of the game, or of its objects: "ball.Update". Enum arguments of the
+        /// game are given by name.
+        /// </summary>
+        public object Call(string path, params object[] arguments)
         {
-            foreach (MethodInfo candidate in typeof(Game1).GetMethods(Any))
+            int dot = path.LastIndexOf('.');
+            object owner = dot < 0 ? Game1 : Get<object>(path.Substring(0, dot));
+            return Invoke(owner, path.Substring(dot + 1), arguments);
+        }
+
+        public static object Invoke(object owner, string method, params object[] arguments)
+        {
+            foreach (MethodInfo candidate in owner.GetType().GetMethods(Any))
             {
                 ParameterInfo[] parameters = candidate.GetParameters();
                 if (candidate.Name != method || parameters.Length != arguments.Length)
@@ -174,12 +188,20 @@ namespace AngerManagementTemplate.Tests
                 for (int i = 0; i < arguments.Length; i++)
                     if (parameters[i].ParameterType.IsEnum && arguments[i] is string name)
                         arguments[i] = Enum.Parse(parameters[i].ParameterType, name);
-                return candidate.Invoke(Game1, arguments);
+                return candidate.Invoke(owner, arguments);
             }
             throw new MissingMethodException(method);
         }
 
         public string State { get { return Get<object>("CurrentGameState").ToString(); } }
+
+        /// <summary>Leaves the intro with Start once loaded, and waits for the menu.</summary>
+        public IEnumerable<object> ToMenu()
+        {
+            yield return () => Get<bool>("EverythingLoaded");
+            yield return Press("START");
+            yield return Until("Menu");
+        }
 
         /// <summary>Slides to the game once loaded, and leaves the how-to-play screen with A.</summary>
         public IEnumerable<object> ToGame()
@@ -198,11 +220,10 @@ namespace AngerManagementTemplate.Tests
             yield return () => State == state && !Get<bool>("TransitionActive");
         }
 
-        const BindingFlags Any = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
+        const BindingFlags Any = BindingFlags.Instance | BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public;
 
-        FieldInfo Resolve(string path, out object owner)
+        static FieldInfo Resolve(string path, ref object owner)
         {
-            owner = Game1;
             string[] names = path.Split('.');
             for (int i = 0; i < names.Length - 1; i++)
                 owner = owner.GetType().GetField(names[i], Any).GetValue(owner);
