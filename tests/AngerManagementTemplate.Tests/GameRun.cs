@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Reflection;
-using AngerManagementTemplate;
 using Microsoft.Xna.Framework;
 using Xunit;
 
@@ -112,15 +111,16 @@ namespace AngerManagementTemplate.Tests
                 while (waiting == null || waiting())
                 {
                     waiting = null;
-                    // Ending the game while the worker thread still loads would fail the load.
-                    if (script.Count == 0 && Get<bool>("EverythingLoaded"))
+                    if (script.Count == 0)
                     {
-                        ScriptEnded = true;
-                        Game.Exit();
+                        // Ending the game while the worker thread still loads would fail the load.
+                        if (Get<bool>("EverythingLoaded"))
+                        {
+                            ScriptEnded = true;
+                            Game.Exit();
+                        }
                         return;
                     }
-                    if (script.Count == 0)
-                        return;
                     if (!script.Peek().MoveNext())
                         script.Pop();
                     else if (script.Peek().Current is IEnumerable<object> steps)
@@ -167,16 +167,8 @@ namespace AngerManagementTemplate.Tests
 
         public static void Write(object owner, string path, object value) { Resolve(path, ref owner).SetValue(owner, value); }
 
-        /// <summary>
-        /// Calls a method of the game, or of its objects: "ball.Update". Enum arguments of the
-        /// game are given by name.
-        /// </summary>
-        public object Call(string path, params object[] arguments)
-        {
-            int dot = path.LastIndexOf('.');
-            object owner = dot < 0 ? Game1 : Get<object>(path.Substring(0, dot));
-            return Invoke(owner, path.Substring(dot + 1), arguments);
-        }
+        /// <summary>Calls a method of the game; enum arguments of the game are given by name.</summary>
+        public object Call(string method, params object[] arguments) { return Invoke(Game1, method, arguments); }
 
         public static object Invoke(object owner, string method, params object[] arguments)
         {
@@ -215,9 +207,10 @@ namespace AngerManagementTemplate.Tests
             Assert.False(Get<bool>("Paused"));
         }
 
-        public IEnumerable<object> Until(string state)
+        /// <summary>A condition that holds once the state is reached and the slide is over.</summary>
+        public Func<bool> Until(string state)
         {
-            yield return () => State == state && !Get<bool>("TransitionActive");
+            return () => State == state && !Get<bool>("TransitionActive");
         }
 
         const BindingFlags Any = BindingFlags.Instance | BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public;
