@@ -45,9 +45,6 @@ namespace Microsoft.Xna.Framework.GamerServices
         {
             signedIn.Add(new SignedInGamer(player, toLive));
         }
-
-        /// <summary>For tests only: signs everybody out.</summary>
-        internal static void SignOutAll() { signedIn.Clear(); }
     }
 
     public class SignedInGamer : Gamer
