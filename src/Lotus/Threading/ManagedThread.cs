@@ -11,7 +11,6 @@ namespace Lotus.Threading
     public class ManagedThread
     {
         private Queue<ThreadTask> tasks = new Queue<ThreadTask>();
-        private Thread thread;
         private bool killed = false;
         private int processor;
 
@@ -23,7 +22,7 @@ namespace Lotus.Threading
         public ManagedThread(int processor)
         {
             this.processor = processor;
-            thread = new Thread(Run);
+            Thread thread = new Thread(Run);
             thread.IsBackground = true;
             thread.Start();
         }
