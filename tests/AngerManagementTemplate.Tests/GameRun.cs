@@ -79,8 +79,7 @@ namespace AngerManagementTemplate.Tests
             }
             catch (Exception e)
             {
-                failure = e;
-                Game.Exit();
+                Fail(e);
             }
             drawCheck = null;
         }
@@ -131,9 +130,14 @@ namespace AngerManagementTemplate.Tests
             }
             catch (Exception e)
             {
-                failure = e;
-                Game.Exit();
+                Fail(e);
             }
+        }
+
+        void Fail(Exception e)
+        {
+            failure = e;
+            Game.Exit();
         }
 
         public void Pad(params string[] commands)
