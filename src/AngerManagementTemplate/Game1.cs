@@ -529,7 +529,7 @@ namespace AngerManagementTemplate
                             MainMenuFirstRun = true;
                             Paused = false;
                         }
-                        if (CheckInput(Buttons.X, ref GS, ref LGS) || CheckInput(Keys.Enter))
+                        if (CheckInput(Buttons.X, ref GS, ref LGS) || CheckInput(Keys.X))
                         {
                             ResetGame();
                             Paused = false;
@@ -763,6 +763,7 @@ namespace AngerManagementTemplate
         }
         private void CheckBrickBall()
         {
+            bool Bounced = false;
             for (int i = 0; i < Bricks.Count; i++)
             {
                 if (ball.CollisionRectangle.Intersects(Bricks[i].BrickRectangle))
@@ -775,9 +776,14 @@ namespace AngerManagementTemplate
                         AddPartExplosion(Bricks[i].Position);
                         AddRockExplosion(Bricks[i].Position);
                         Bricks.RemoveAt(i);
+                        // The next brick has moved down to index i.
+                        i--;
                         HitBrick.Play();
                     }
-                    ball.Speed.Y *= -1;
+                    // One bounce a frame, however many bricks the ball overlaps.
+                    if (!Bounced)
+                        ball.Speed.Y *= -1;
+                    Bounced = true;
                 }
             }
         }
@@ -1180,9 +1186,12 @@ namespace AngerManagementTemplate
                 currentVib = .35f;
                 AngerMeterFirstRun = false;
             }
-            // Rumble strength equals the dial position. Every other state writes zero vibration,
-            // so leaving the dial stops the shaking.
-            GamePad.SetVibration(firstPlayerIndex, currentVib, currentVib);
+            // Rumble strength equals the dial position. Once a slide away from the dial has begun,
+            // the rumble and the pitch sound stay stopped, and every other state writes zero
+            // vibration.
+            bool Leaving = TransitionActive && TransitionNextState != GameState.AngerMeter;
+            if (!Leaving)
+                GamePad.SetVibration(firstPlayerIndex, currentVib, currentVib);
             
             // ArrowRotation is a derived value, so it is recomputed each update from currentVib.
             // The rumble strength and the dial angle are therefore always the same quantity.
@@ -1195,7 +1204,7 @@ namespace AngerManagementTemplate
             // next line caps it at 5.
             AngerLevel=(int)((ArrowRotation/Math.PI)*6);
             AngerLevel=Math.Min(AngerLevel,5);
-            if(OOinst.State!=SoundState.Playing)OOinst.Play();
+            if(!Leaving&&OOinst.State!=SoundState.Playing)OOinst.Play();
             OOinst.Pitch = OOpitch;
 
             // The jitter direction is re-rolled every update. Used in the arrow draw, this makes

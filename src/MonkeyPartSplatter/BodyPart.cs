@@ -108,7 +108,7 @@ namespace MonkeyPartSplatter
                 // updated.
                 if (ScaleSpeed < 0.05f) //make sure its small before stopping it
                 {
-                    if (RotationSpeed < 0.01f)
+                    if (Math.Abs(RotationSpeed) < 0.01f)
                     {
                         Moving = false;
                     }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Reflection;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -159,6 +160,16 @@ namespace AngerManagementTemplate.Tests
             Pad(button + " 1");
             yield return Frames(3);
             Pad(button + " 0");
+            yield return Frames(3);
+        }
+
+        /// <summary>Presses and releases a key over a few frames, in the list MonoGame's keyboard reads.</summary>
+        public IEnumerable<object> Press(Keys key)
+        {
+            List<Keys> keys = (List<Keys>)typeof(Keyboard).GetField("_keys", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+            keys.Add(key);
+            yield return Frames(3);
+            keys.Remove(key);
             yield return Frames(3);
         }
 

@@ -3,7 +3,9 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.GamerServices;
+using Microsoft.Xna.Framework.Input;
 using MonkeyPartSplatter;
 using WelleLix;
 using Xunit;
@@ -67,6 +69,9 @@ namespace AngerManagementTemplate.Tests
             yield return run.Press("A");
             yield return run.Until("AngerMeter");
             yield return run.Press("A");
+            // The pitch sound stopped on leaving stays stopped through the slide.
+            yield return run.Frames(10);
+            Assert.Equal(SoundState.Stopped, run.Get<SoundEffectInstance>("OOinst").State);
             yield return run.Until("Game");
         }
 
@@ -112,6 +117,15 @@ namespace AngerManagementTemplate.Tests
             // Back on the paddle 10 px right of its centre: up again, with a spin of 10 / 10.
             yield return () => run.Get<Vector2>("ball.Speed").Y < 0;
             Assert.Equal(new Vector2(1, -5), run.Get<Vector2>("ball.Speed"));
+            // A ball over two bricks hits each once and bounces once, also when the first goes.
+            object[] pair = run.Get<IList>("Bricks").Cast<object>().Take(2).ToArray();
+            GameRun.Write(pair[0], "Health", 1);
+            GameRun.Write(pair[1], "Health", 2);
+            run.Set("ball.CollisionRectangle", Rectangle.Union(GameRun.Read<Rectangle>(pair[0], "BrickRectangle"), GameRun.Read<Rectangle>(pair[1], "BrickRectangle")));
+            run.Call("CheckBrickBall");
+            Assert.DoesNotContain(pair[0], run.Get<IList>("Bricks").Cast<object>());
+            Assert.Equal(1, GameRun.Read<int>(pair[1], "Health"));
+            Assert.Equal(5, run.Get<Vector2>("ball.Speed").Y);
         }
 
         static IEnumerable<object> Miss(GameRun run)
@@ -160,6 +174,12 @@ namespace AngerManagementTemplate.Tests
         {
             run.Set("Cheating", true);
             yield return run.ToGame();
+            // Enter resumes where the game stood.
+            run.Set("Level", 3);
+            yield return run.Press("START");
+            yield return run.Press(Keys.Enter);
+            Assert.False(run.Get<bool>("Paused"));
+            Assert.Equal(3, run.Get<int>("Level"));
             foreach (var (pause, leave) in new[] { ("START", "B"), ("BACK", "X"), ("B", "A") })
             {
                 run.Set("Level", 3);
