@@ -51,7 +51,7 @@ namespace AngerManagementTemplate.Tests
             yield return run.Frames(60);
             Assert.InRange(run.Get<float>("currentVib"), .45f, .456f);
             run.Pad("LEFTX -32768");
-            yield return run.Frames(30);
+            yield return () => run.Get<float>("currentVib") < .3f;
             run.Pad("LEFTX 0");
             yield return run.Frames(2);
             Assert.Equal(1, run.Get<int>("AngerLevel"));
