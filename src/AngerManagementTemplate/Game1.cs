@@ -173,7 +173,7 @@ namespace AngerManagementTemplate
         bool TransitionActive = false;
         float TransitionX = -1280;
 
-        //bosie facts
+        //Boise facts
         List<string> BoiseFacts = new List<string>();
         int factIndex = 0;
 
@@ -1662,7 +1662,7 @@ namespace AngerManagementTemplate
         private void LoadTransition()
         {
             TransitionTexture = Content.Load<Texture2D>("Transition/TransistionTexture");
-            LoadBosieFacts();
+            LoadBoiseFacts();
         }
         private void ActivateTransition(GameState NextState)
         {
@@ -1714,7 +1714,7 @@ namespace AngerManagementTemplate
                 TransitionActive = false;
             }
         }
-        private void LoadBosieFacts()
+        private void LoadBoiseFacts()
         {
             BoiseFacts.Add("Idaho became the 43rd state on July 3rd, 1890, despite objections from Illinois, \nIndiana, and Iowa that there were already too many states beginning with the letter I.");
             BoiseFacts.Add("Gutzon Borglum, the sculptor of Mount Rushmore, was born in Bear Lake, Idaho. \nHe did his famous work in South Dakota after ruining every mountain in Idaho trying to get Washington's nose just right.");
