@@ -2026,7 +2026,7 @@ namespace AngerManagementTemplate
             {
                 // This keeps the whole paddle inside the field: X stays between 200 and 1080 minus
                 // the paddle width.
-                PositionRectangle.X = (int)MathHelper.Clamp(PositionRectangle.X, FieldRectangle.X, FieldRectangle.X + FieldRectangle.Width - PositionRectangle.Width);
+                PositionRectangle.X = MathHelper.Clamp(PositionRectangle.X, FieldRectangle.X, FieldRectangle.X + FieldRectangle.Width - PositionRectangle.Width);
 
             }
         }

@@ -58,7 +58,7 @@ namespace ParticleEffects
             fScaleDelta = rnd.Next(0,10) / 300f;
             fRotation = (float)(rnd.Next(0, 360) * Math.PI / 180);
             // Spin per update is between -0.01 and 0.0099 radians.
-            fRotationDelta = (((float)(rnd.Next(0, 200)) - 100f) / 10000f);
+            fRotationDelta = ((rnd.Next(0, 200) - 100f) / 10000f);
 
             dTimeBegin = gameTime.TotalGameTime.TotalMilliseconds;
             dTimeToLive = rnd.Next(300, 600);
@@ -66,8 +66,8 @@ namespace ParticleEffects
             v2Heading = new Vector2();
             // Sideways drift is between -0.15 and 0.149 pixels per update; upward speed is 0.75 to
             // 1.2, since negative Y is up on screen.
-            v2Heading.X = (((float)rnd.Next(0, 300) - 150f) / 1000f);
-            v2Heading.Y = (float)(rnd.Next(750, 1200) / -1000f );
+            v2Heading.X = ((rnd.Next(0, 300) - 150f) / 1000f);
+            v2Heading.Y = (rnd.Next(750, 1200) / -1000f );
             bActive = true;
         }
 
