@@ -379,11 +379,7 @@ namespace AngerManagementTemplate
 
             VariableColor = new Color(R, G, B);
 
-            float RInv = 1-R;
-            float BInv = 1-B;
-            float GInv = 1-G;
-
-            InverseVariableColor = new Color(RInv,GInv,BInv);
+            InverseVariableColor = new Color(1-R,1-G,1-B);
         }
 
         private bool CheckInput(Buttons Button,ref GamePadState Current,ref GamePadState Last)
@@ -846,10 +842,9 @@ namespace AngerManagementTemplate
             UpdateCheats();
 
             GamePad.SetVibration(firstPlayerIndex, 0,0);
-            GamePadState MyState = GamePad.GetState(firstPlayerIndex);
             // The pad is read again directly here. A disconnected first controller forces the
             // pause screen.
-            if (!MyState.IsConnected)
+            if (!GamePad.GetState(firstPlayerIndex).IsConnected)
             {
                 Paused = true;
 
@@ -1596,9 +1591,7 @@ namespace AngerManagementTemplate
             // keeps more than one compose window from opening.
             for (int i = 0; i < 4; i++)
             {
-                GamePadState GS = GamePad.GetState((PlayerIndex)i);
-                GamePadButtons GB = GS.Buttons;
-                if (GB.Y == ButtonState.Pressed)
+                if (GamePad.GetState((PlayerIndex)i).Buttons.Y == ButtonState.Pressed)
                 {
 
                     try

@@ -128,8 +128,7 @@ namespace ParticleEffects
                 // particle every 50 ms.
                 if (particle.Count < iMaxParticles)
                 {
-                    Particle newParticle = new Particle(Content, ref gameTime, v2Origin);
-                    particle.Add(newParticle);
+                    particle.Add(new Particle(Content, ref gameTime, v2Origin));
                 }
                 
 
