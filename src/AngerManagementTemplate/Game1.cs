@@ -640,18 +640,18 @@ namespace AngerManagementTemplate
                     {
                         CloneBricks = 0;
                         Bricks.Add(new Brick(new Rectangle(StartPoint.X + i * BrickSize.X, StartPoint.Y + j * BrickSize.Y, BrickSize.X, BrickSize.Y),
-                        new Rectangle(0, 20 * RockRand.Next(0, 3), BrickSize.X, BrickSize.Y),2));
+                        new Rectangle(0, BrickSize.Y * RockRand.Next(0, 3), BrickSize.X, BrickSize.Y),2));
                                             }
                     else if (RockBricks == 23-(Level*2))
                     {
                         RockBricks = 0;
                         Bricks.Add(new Brick(new Rectangle(StartPoint.X + i * BrickSize.X, StartPoint.Y + j * BrickSize.Y, BrickSize.X, BrickSize.Y),
-                            new Rectangle(0, 20 * RockRand.Next(0,3), BrickSize.X, BrickSize.Y),3));
+                            new Rectangle(0, BrickSize.Y * RockRand.Next(0, 3), BrickSize.X, BrickSize.Y),3));
                     }
                     else
                     {
                         Bricks.Add(new Brick(new Rectangle(StartPoint.X + i * BrickSize.X, StartPoint.Y + j * BrickSize.Y, BrickSize.X, BrickSize.Y),
-                        new Rectangle(0, 20 * RockRand.Next(0, 3), BrickSize.X, BrickSize.Y),1));
+                        new Rectangle(0, BrickSize.Y * RockRand.Next(0, 3), BrickSize.X, BrickSize.Y),1));
                     }
                 }
             }
