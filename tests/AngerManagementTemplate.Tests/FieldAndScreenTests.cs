@@ -7,8 +7,8 @@ using Xunit;
 
 namespace AngerManagementTemplate.Tests
 {
-    /// <summary>The mends found by running the game: one test each.</summary>
-    public class MendTests
+    /// <summary>The baked field, the clear colour, the transition facts and the paddle: one test each.</summary>
+    public class FieldAndScreenTests
     {
         static readonly Color Main = new Color(154, 154, 154);
 
